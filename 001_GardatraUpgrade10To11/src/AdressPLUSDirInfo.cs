@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Gardatra.APUtil;
 using System.IO;
 using APSettingsManagerModuleLib;
-using APModuleManagerModuleLib;
 using System.Runtime.InteropServices;
 
 namespace Gardatra.Upgrade10To11
@@ -81,9 +80,9 @@ namespace Gardatra.Upgrade10To11
 					}
 
 					// COM objects are released in reverse order of opening.
-					Marshal.ReleaseComObject(APN);
-					Marshal.ReleaseComObject(APS);
-					Marshal.ReleaseComObject(APM);
+					if(Marshal.IsComObject(APN)) Marshal.ReleaseComObject(APN);
+					if(Marshal.IsComObject(APS)) Marshal.ReleaseComObject(APS);
+					if(Marshal.IsComObject(APM)) Marshal.ReleaseComObject(APM);
 				}
 				catch(Exception ex)
 				{

@@ -18,7 +18,7 @@ namespace Gardatra.Upgrade10To11
 		public static bool ExtCopy(string sourceFolderName, string destFolderName,CopyFaults copyFaults,ArrayList FilePattern,ArrayList Exculde, 
 			CopyFileOption copyOp,CopyInfo.Progress syncProgress)
 		{
-			CopySubFoldersAndFiles(new DirectoryInfo(sourceFolderName), sourceFolderName, destFolderName,copyFaults,FilePattern,Exculde, copyOp,syncProgress);
+			CopySubFoldersAndFiles(new DirectoryInfo(sourceFolderName), new DirectoryInfo(sourceFolderName).FullName, new DirectoryInfo(destFolderName).FullName,copyFaults,FilePattern,Exculde, copyOp,syncProgress);
 			return copyFaults.Count == 0;	
 		}
 
