@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Gardatra.UpgradeTo13.Properties;
+using UpgradeTo13.Properties;
 using Gardatra.APUtil;
 using aejw.Ini;
 using System.Runtime.InteropServices;
@@ -234,11 +234,11 @@ namespace Gardatra.UpgradeTo14
                 finally
                 {
                     // COM objects are released in the reverse order of their creation.
-                    if (node != null)
+                    if (node != null && Marshal.IsComObject(node))
                         Marshal.ReleaseComObject(node);
-                    if (apSetting != null)
+                    if (apSetting != null && Marshal.IsComObject(apSetting))
                         Marshal.ReleaseComObject(apSetting);
-                    if (mgr != null)
+                    if (mgr != null && Marshal.IsComObject(mgr))
                         Marshal.ReleaseComObject(mgr);
                 }
                 

@@ -174,9 +174,9 @@ namespace Gardatra.UpgradeTo14
             }
            finally
             {
-                if (docManNode != null) Marshal.ReleaseComObject(docManNode);
-                if (settings != null) Marshal.ReleaseComObject(settings);
-                if (settingsManager != null) Marshal.ReleaseComObject(settingsManager);
+                if (docManNode != null && Marshal.IsComObject(docManNode)) Marshal.ReleaseComObject(docManNode);
+                if (settings != null && Marshal.IsComObject(settings)) Marshal.ReleaseComObject(settings);
+                if (settingsManager != null && Marshal.IsComObject(settingsManager)) Marshal.ReleaseComObject(settingsManager);
             }
         }
 
@@ -225,10 +225,10 @@ namespace Gardatra.UpgradeTo14
             }
             finally
             {
-                if (sourceNode != null) Marshal.ReleaseComObject(sourceNode);
-                if (destNode != null) Marshal.ReleaseComObject(destNode);
-                if (settings != null) Marshal.ReleaseComObject(settings);
-                if (settingsManager != null) Marshal.ReleaseComObject(settingsManager);
+                if (sourceNode != null && Marshal.IsComObject(sourceNode)) Marshal.ReleaseComObject(sourceNode);
+                if (destNode != null && Marshal.IsComObject(destNode)) Marshal.ReleaseComObject(destNode);
+                if (settings != null && Marshal.IsComObject(settings)) Marshal.ReleaseComObject(settings);
+                if (settingsManager != null && Marshal.IsComObject(settingsManager)) Marshal.ReleaseComObject(settingsManager);
             }
         }
 

@@ -25,10 +25,10 @@ namespace Gardatra.UpgradeTo14
             ArrayList Exculde, CopyFileOption copyOp, CopyInfo.Progress syncProgress)
         {
 
-            // Destination paths are built by replacing the source root inside each full path. Both
-            // names should be given in the same form as the DirectoryInfo full name, for example
-            // without a trailing backslash, or the replace finds nothing.
-            CopySubFoldersAndFiles(new DirectoryInfo(sourceFolderName), sourceFolderName, destFolderName, copyFaults, 
+            // Destination paths are built by replacing the source root inside each full path, so both
+            // names are handed on in the DirectoryInfo full name form that the walk produces.
+            CopySubFoldersAndFiles(new DirectoryInfo(sourceFolderName), new DirectoryInfo(sourceFolderName).FullName,
+                new DirectoryInfo(destFolderName).FullName, copyFaults, 
                 FilePattern, Exculde, copyOp, syncProgress);
             
             return copyFaults.Count == 0;
@@ -179,10 +179,10 @@ namespace Gardatra.UpgradeTo14
                                     else
                                     {
                                         FileInfo existFI = new FileInfo(fNameExtN);
-                                        // A numbered file that matches the current destination
-                                        // file in length and UTC write time ends the search
-                                        // without copying.
-                                        if (destFI.Length == existFI.Length && destFI.LastWriteTimeUtc == existFI.LastWriteTimeUtc)
+                                        // A numbered file that matches the source file in
+                                        // length and UTC write time ends the search without
+                                        // copying.
+                                        if (sourceFI.Length == existFI.Length && sourceFI.LastWriteTimeUtc == existFI.LastWriteTimeUtc)
                                         {
                                             inhibitCopy = true;
                                             break;

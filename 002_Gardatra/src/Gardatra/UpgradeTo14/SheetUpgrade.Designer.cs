@@ -1,5 +1,4 @@
-using Gardatra.UpgradeTo13;
-using Gardatra.UpgradeTo13.Properties;
+using UpgradeTo13.Properties;
 using Gardatra.Windows.Forms;
 using System;
 using System.ComponentModel;
@@ -67,7 +66,7 @@ namespace Gardatra.UpgradeTo14
                 {
                     MessageBox.Show(UpgradeTo13.Properties.Resources.MSG_PROGRESS_CANCEL, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
-                else if (result == CopyInfo.CopyResult.Success)
+                else if (result == CopyInfo.CopyResult.OK)
                 {
                     MessageBox.Show(UpgradeTo13.Properties.Resources.MSG_RPOGRESS_SUCCESS, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
