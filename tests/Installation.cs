@@ -18,12 +18,12 @@ namespace Gardatra.Tests
         public readonly string Root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         readonly string clsid;
 
-        public Installation(string clsid, string settingsXml, string settingsFile = "winplus.xdb")
+        public Installation(string clsid, string settingsXml, string settingsFile = "winplus.xdb", string rootXml = "")
         {
             this.clsid = clsid;
             Write("Programm/winplus.sys", "[gardatra Adress PLUS]\nSys-Path=..\\System\n");
-            Write("System/" + settingsFile, "<Settings><Node Name=\"System\"><Node Name=\"Settings\">" + settingsXml + "</Node></Node></Settings>");
-            foreach (string dir in new[] { "Benutzer", "Gruppen", "Daten" })
+            Write("System/" + settingsFile, "<Settings><Node Name=\"System\"><Node Name=\"Settings\">" + settingsXml + "</Node></Node>" + rootXml + "</Settings>");
+            foreach (string dir in new[] { "Benutzer", "Gruppen", "Daten", "System/Vorlagen" })
                 Directory.CreateDirectory(Path.Combine(Root, dir));
             if (clsid != null)
                 Registry.ClassesRoot.CreateSubKey(@"CLSID\" + clsid + @"\LocalServer32").SetValue("", Root + "/Programm\\AdressPLUS.exe");

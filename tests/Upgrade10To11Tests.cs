@@ -1,8 +1,10 @@
+extern alias upgrade10;
+
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using Gardatra.Upgrade10To11;
+using upgrade10::Gardatra.Upgrade10To11;
 using Xunit;
 
 namespace Gardatra.Tests
