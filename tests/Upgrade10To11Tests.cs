@@ -63,6 +63,21 @@ namespace Gardatra.Tests
         }
 
         [Fact]
+        public void StartCopyKeepsChangedSystemFormatsAndGoesOnWithoutGroups()
+        {
+            v10.Write("System/Brief.fm2", "system 10");
+            v11.Write("System/Brief.fm2", "system 11");
+            Directory.Delete(v10["Gruppen"]);
+
+            Assert.True(new CopyInfo().StartCopy(name => false));
+
+            // The changed format stays; version 10's lands beside it.
+            Assert.Equal("system 11", v11.Read("System/Brief.fm2"));
+            Assert.Equal("system 10", v11.Read("System/Brief (1).fm2"));
+            Assert.Equal("liste", v11.Read("Daten/Liste.ADL"));
+        }
+
+        [Fact]
         public void StartCopyStopsWhenTheCallbackCancels()
         {
             v10.Write("Benutzer/Hans/Liste.fm1", "format");

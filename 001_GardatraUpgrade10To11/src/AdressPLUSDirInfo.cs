@@ -22,6 +22,7 @@ namespace Gardatra.Upgrade10To11
 
 		public AdressPLUSDirInfo(string CLSID, bool ChoosePath)
 		{
+			string oldPath =  System.IO.Directory.GetCurrentDirectory();
 			try
 			{
 				// The default value of LocalServer32 is the full path of the executable.
@@ -47,7 +48,6 @@ namespace Gardatra.Upgrade10To11
 				aejw.Ini.cIni ini = new aejw.Ini.cIni(ProgPath+"\\winplus.sys");
 				string SystemProgPath = ini.ReadValue("gardatra Adress PLUS","Sys-Path","");
 		
-				string oldPath =  System.IO.Directory.GetCurrentDirectory();
 				// Sys-Path may be relative, so it is resolved against the program folder by making
 				// that the current directory first.
 				System.IO.Directory.SetCurrentDirectory(ProgPath);
@@ -62,12 +62,15 @@ namespace Gardatra.Upgrade10To11
 				UserPath = UserGroupPath + "\\Benutzer";
 				DataPath = UserGroupPath + "\\Daten";
 	
+				APSettingsManagerModuleLib.IAPSettingsManager APM = null;
+				IAPSettings APS = null;
+				IAPSettingsNode APN = null;
 				try
 				{
 					//Pfad aus winplus.xdb holen
-					APSettingsManagerModuleLib.IAPSettingsManager APM = new APSettingsManagerClass();
-					IAPSettings APS = APM.OpenXDBFileBasedSettings(SystemPath+"\\winplus.xdb",false);
-					IAPSettingsNode APN = APS.OpenNode("System:Settings",true,false);	
+					APM = new APSettingsManagerClass();
+					APS = APM.OpenXDBFileBasedSettings(SystemPath+"\\winplus.xdb",false);
+					APN = APS.OpenNode("System:Settings",true,false);	
 	
 					// The data folder from the settings replaces the default Daten folder only
 					// when UseCurrentPath is false.
@@ -78,15 +81,17 @@ namespace Gardatra.Upgrade10To11
 						// name.
 						DataPath = DataPath.TrimEnd(new char[]{'\\'});
 					}
-
-					// COM objects are released in reverse order of opening.
-					if(Marshal.IsComObject(APN)) Marshal.ReleaseComObject(APN);
-					if(Marshal.IsComObject(APS)) Marshal.ReleaseComObject(APS);
-					if(Marshal.IsComObject(APM)) Marshal.ReleaseComObject(APM);
 				}
 				catch(Exception ex)
 				{
 					MessageBox.Show(ex.Message);
+				}
+				finally
+				{
+					// COM objects are released in reverse order of opening.
+					if(APN != null && Marshal.IsComObject(APN)) Marshal.ReleaseComObject(APN);
+					if(APS != null && Marshal.IsComObject(APS)) Marshal.ReleaseComObject(APS);
+					if(APM != null && Marshal.IsComObject(APM)) Marshal.ReleaseComObject(APM);
 				}
 				
 				System.IO.Directory.SetCurrentDirectory(oldPath);
@@ -96,6 +101,7 @@ namespace Gardatra.Upgrade10To11
 			{
 				MessageBox.Show( ex.Message);
 				GroupPath = ProgrammPath = SystemPath =  UserPath = DataPath = "";
+				System.IO.Directory.SetCurrentDirectory(oldPath);
 			}
 		}
 	}

@@ -145,11 +145,13 @@ namespace Gardatra.Upgrade10To11
 				if(ProgressInidcator("Systemformate"))
 					return false;
 		
+				fileName.Clear();
 				excludeFileName.Clear();
 
 				//System-Formate
 				fileName.Add("*.fm?");	fileName.Add("*.fsq");		fileName.Add("*.xrf");
 				FolderUtil.ExtCopy(V10.SystemPath,V11.SystemPath,faults,fileName,excludeFileName, FolderUtil.CopyFileOption.WriteAsNewFileName, ProgressInidcator);
+				fileName.Clear();
 				excludeFileName.Clear();
 
 				//Büro-Verbindungen
@@ -157,6 +159,7 @@ namespace Gardatra.Upgrade10To11
 				FolderUtil.ExtCopy(V10.SystemPath + "\\Vorlagen",V11.SystemPath + "\\Vorlagen",faults,fileName,excludeFileName, FolderUtil.CopyFileOption.WriteAsNewFileName, ProgressInidcator);
 
 				//Alle sonstigen Files
+				fileName.Clear();
 				fileName.Add("Server.ini");
 				fileName.Add("MainSubDlg.xml");
 				FolderUtil.ExtCopy(V10.SystemPath,V11.SystemPath,faults,fileName,excludeFileName, FolderUtil.CopyFileOption.Overwrite, ProgressInidcator);

@@ -12,13 +12,16 @@ namespace Gardatra.Upgrade10To11
 		internal enum CopyFileOption {Overwrite,OverwriteCreateBackup,WriteAsNewFileName,DontOverwrite}
 		
 		/// <summary>
-		/// Returns true only when the collection holds no faults. Because the collection is shared,
-		/// this includes faults from earlier calls.
+		/// Returns false when the progress callback cancels, else true only when the collection
+		/// holds no faults. Because the collection is shared, this includes faults from earlier
+		/// calls. A missing source folder, e.g. Gruppen, has nothing to copy.
 		/// </summary>
 		public static bool ExtCopy(string sourceFolderName, string destFolderName,CopyFaults copyFaults,ArrayList FilePattern,ArrayList Exculde, 
 			CopyFileOption copyOp,CopyInfo.Progress syncProgress)
 		{
-			CopySubFoldersAndFiles(new DirectoryInfo(sourceFolderName), new DirectoryInfo(sourceFolderName).FullName, new DirectoryInfo(destFolderName).FullName,copyFaults,FilePattern,Exculde, copyOp,syncProgress);
+			if(Directory.Exists(sourceFolderName) &&
+				!CopySubFoldersAndFiles(new DirectoryInfo(sourceFolderName), new DirectoryInfo(sourceFolderName).FullName, new DirectoryInfo(destFolderName).FullName,copyFaults,FilePattern,Exculde, copyOp,syncProgress))
+				return false;
 			return copyFaults.Count == 0;	
 		}
 
@@ -58,13 +61,15 @@ namespace Gardatra.Upgrade10To11
 						string newFileName = "";
 
 						// Tries "name (1).ext" through "name (19).ext", e.g. "Liste.fm1" gives
-						// "Liste (1).fm1". The first free name is used. A numbered copy identical
-						// to the source, or 19 differing copies, means nothing is copied.
+						// "Liste (1).fm1" and "Liste" gives "Liste (1)". The first free name is used.
+						// A numbered copy identical to the source, or 19 differing copies, means
+						// nothing is copied.
+						string ext = Path.GetExtension(destFileName);
 						for(int ii=1; ii<20; ii++)
 						{
 							newFileName = String.Format("{0} ({1}){2}",
-								destFileName.Substring(0,destFileName.LastIndexOf(".")),
-								ii,destFileName.Substring(destFileName.LastIndexOf(".")) 
+								destFileName.Substring(0,destFileName.Length - ext.Length),
+								ii,ext 
 								);
 		
 							if(!File.Exists(newFileName))
@@ -133,8 +138,9 @@ namespace Gardatra.Upgrade10To11
 			DirectoryInfo[] subFolders = folder.GetDirectories();
 			for (int folderIndex = 0; folderIndex<subFolders.Length; folderIndex++) 
 			{
-				// Call current procedure recursive to subfolder
-				CopySubFoldersAndFiles(subFolders[folderIndex], mainSourceFolderName, mainDestFolderName,copyFaults,FilePattern,Exculde, copyOption,syncProgress);
+				// Call current procedure recursive to subfolder; a cancel there ends the whole walk
+				if(!CopySubFoldersAndFiles(subFolders[folderIndex], mainSourceFolderName, mainDestFolderName,copyFaults,FilePattern,Exculde, copyOption,syncProgress))
+					return false;
 			}
 
 			// Loop thru all files
