@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -99,6 +100,8 @@ namespace Gardatra.Tests
             source.Write("System/Serialmails/mail.txt", "mail");
             source.Write("System/NavPane/nav.xml", "nav");
             source.Write("System/Reports/bericht.rpt", "bericht");
+            // An installation without groups is copied all the same.
+            Directory.Delete(source["Gruppen"]);
 
             using (SheetUpgrade sheet = new SheetUpgrade())
             {
@@ -140,6 +143,11 @@ namespace Gardatra.Tests
                 Assert.Equal(CopyInfo.CopyResult.Cancel, ci.StartCopy(progress.SetText));
             }
             Assert.False(File.Exists(target["Eigene/Kunden.adr"]));
+
+            // A cancel while the documents are copied keeps the originals.
+            bool cancelled = false;
+            Assert.Equal(CopyInfo.CopyResult.Cancel, ci.StartCopy(name => cancelled |= name.EndsWith("brief.doc")));
+            Assert.True(File.Exists(source["Dokumente/Kunde1/brief.doc"]));
         }
 
         [Theory]
@@ -200,6 +208,25 @@ namespace Gardatra.Tests
             Assert.False(Directory.Exists(source["Dokumente"]));
             Assert.Equal(1, reported);
             Assert.Empty(faults);
+        }
+
+        [Fact]
+        public void DeleteDirectoryKeepsAFailedDeleteUnlessCancelled()
+        {
+            string locked = source["Dokumente/Kunde1/brief.doc"];
+            Process.Start("chattr", "+i " + locked).WaitForExit();
+            try
+            {
+                CopyFaults faults = new CopyFaults();
+                FolderUtil.DeleteDirectory(source["Dokumente"], faults, name => false);
+                Assert.Single(faults);
+                FolderUtil.DeleteDirectory(source["Dokumente"], faults, name => true);
+                Assert.Single(faults);
+            }
+            finally
+            {
+                Process.Start("chattr", "-i " + locked).WaitForExit();
+            }
         }
     }
 }

@@ -212,7 +212,10 @@ namespace Gardatra.Resource
             object value = null;
             // A missing key and a missing value both yield defaultValue.
             if (key != null)
+            {
                 value = key.GetValue(valueName);
+                key.Close();
+            }
 
             // Wenn Wert nicht vorhanden ist, Standardwert zurückgeben:
             if (value == null)

@@ -129,9 +129,10 @@ namespace Gardatra.UpgradeTo14
             }
             
                 // The current directory is process-wide, so it is saved here and restored at the
-                // end.
+                // end, also after a failure.
                 string oldCurrPath = System.IO.Directory.GetCurrentDirectory();
-
+            try
+            {
                 
                 if (pathType == APPathType.ProgramPath)
                 {
@@ -208,6 +209,8 @@ namespace Gardatra.UpgradeTo14
                         catch (Exception) { }
                     }
 
+                    if (node != null && Marshal.IsComObject(node))
+                        Marshal.ReleaseComObject(node);
                     node = apSetting.OpenNode("System:Settings:DocMan", true, false);
                     if (node != null)
                     {
@@ -241,11 +244,12 @@ namespace Gardatra.UpgradeTo14
                     if (mgr != null && Marshal.IsComObject(mgr))
                         Marshal.ReleaseComObject(mgr);
                 }
-                
-
+            }
+            finally
+            {
                 // Pfad zurück auf ursprünglichen setzen.
                 System.IO.Directory.SetCurrentDirectory(oldCurrPath);
-            
+            }
         }
 
         #endregion

@@ -122,10 +122,10 @@ namespace Gardatra.UpgradeTo14
         /// <summary>
         /// Writes the chosen document handling into the destination settings. It must run after
         /// Docman files and documents are copied, because it points RootDir at the source or
-        /// destination root to match DocManUpgradeInfo. Errors are dropped, and the COM objects are
-        /// always released.
+        /// destination root to match DocManUpgradeInfo. An error is added to faults, and the COM
+        /// objects are always released.
         /// </summary>
-        private void UpdateDocumentSettings()
+        private void UpdateDocumentSettings(CopyFaults faults)
         {
             IAPSettingsManager settingsManager = null;
             IAPSettings settings = null;
@@ -169,8 +169,9 @@ namespace Gardatra.UpgradeTo14
 
                 settings.Save();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                faults.Add(new CopyFault(false, DestDir.SystemPath, "", ex.Message));
             }
            finally
             {
@@ -183,11 +184,12 @@ namespace Gardatra.UpgradeTo14
         /// <summary>
         /// Copies the SerialMailerWizard node from the source settings into the destination
         /// settings, and saves only the destination. The same file choice applies as in
-        /// UpdateDocumentSettings.
+        /// UpdateDocumentSettings, and an error is added to faults.
         /// </summary>
-        private void UpdateSerialMailerSettings()
+        private void UpdateSerialMailerSettings(CopyFaults faults)
         {
             IAPSettingsManager settingsManager = null;
+            IAPSettings sourceSettings = null;
             IAPSettings settings = null;
             IAPSettingsNode sourceNode = null;
             IAPSettingsNode destNode = null;
@@ -206,9 +208,10 @@ namespace Gardatra.UpgradeTo14
                     settings = settingsManager.OpenXDBFileBasedSettings(sourcexdbManager, false);
 
                 sourceNode = settings.OpenNode("SerialMailerWizard", true, true);
+                sourceSettings = settings;
 
-                // settings is reused for the destination, so the Save below and the release in
-                // finally refer to the destination settings.
+                // settings is reused for the destination, so the Save below refers to the
+                // destination settings.
                 if (File.Exists(destglobalSettings))
                     settings = settingsManager.OpenFileBasedSettings(destglobalSettings);
                 else
@@ -220,13 +223,15 @@ namespace Gardatra.UpgradeTo14
 
                 settings.Save();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                faults.Add(new CopyFault(false, SourceDir.SystemPath, DestDir.SystemPath, ex.Message));
             }
             finally
             {
                 if (sourceNode != null && Marshal.IsComObject(sourceNode)) Marshal.ReleaseComObject(sourceNode);
                 if (destNode != null && Marshal.IsComObject(destNode)) Marshal.ReleaseComObject(destNode);
+                if (sourceSettings != null && sourceSettings != settings && Marshal.IsComObject(sourceSettings)) Marshal.ReleaseComObject(sourceSettings);
                 if (settings != null && Marshal.IsComObject(settings)) Marshal.ReleaseComObject(settings);
                 if (settingsManager != null && Marshal.IsComObject(settingsManager)) Marshal.ReleaseComObject(settingsManager);
             }
@@ -382,7 +387,7 @@ namespace Gardatra.UpgradeTo14
 
                 // Runs after the Serialmails folder is copied, so the wizard settings and their
                 // mail files arrive together.
-                UpdateSerialMailerSettings();
+                UpdateSerialMailerSettings(fileCopyFaults);
 
                 string navBarDir = Path.Combine(_SourceDir.SystemPath, "NavPane");
                 if (Directory.Exists(navBarDir) == true)
@@ -473,8 +478,11 @@ namespace Gardatra.UpgradeTo14
                     AExclude.Clear();
                     if (Directory.Exists(_SourceDir.DocumentRootPath))
                     {
-                        FolderUtil.ExtCopy(_SourceDir.DocumentRootPath, DestDir.DocumentRootPath, documentCopyFaults, AFilePattern, AExclude,
-                            FolderUtil.CopyFileOption.OverwriteCreateBackup, ProgressInidcator);
+                        // A copy cut short by the callback ends here, before any document is
+                        // deleted.
+                        if (!FolderUtil.ExtCopy(_SourceDir.DocumentRootPath, DestDir.DocumentRootPath, documentCopyFaults, AFilePattern, AExclude,
+                            FolderUtil.CopyFileOption.OverwriteCreateBackup, ProgressInidcator) && documentCopyFaults.Count == 0)
+                            return CopyResult.Cancel;
                         // The source documents are deleted only after a copy with no faults. If
                         // anything failed, the originals stay, and the user is told only when
                         // deletion was requested.
@@ -490,7 +498,7 @@ namespace Gardatra.UpgradeTo14
                         }
                     }
                 }
-                UpdateDocumentSettings();
+                UpdateDocumentSettings(documentCopyFaults);
             }
             else
             {//Nur die Datei kopieren wenn diese nicht vorhanden ist

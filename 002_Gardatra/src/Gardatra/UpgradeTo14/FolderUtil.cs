@@ -26,10 +26,13 @@ namespace Gardatra.UpgradeTo14
         {
 
             // Destination paths are built by replacing the source root inside each full path, so both
-            // names are handed on in the DirectoryInfo full name form that the walk produces.
-            CopySubFoldersAndFiles(new DirectoryInfo(sourceFolderName), new DirectoryInfo(sourceFolderName).FullName,
+            // names are handed on in the DirectoryInfo full name form that the walk produces. A
+            // missing source folder, e.g. Gruppen, has nothing to copy; a cancel returns false.
+            if (Directory.Exists(sourceFolderName) &&
+                !CopySubFoldersAndFiles(new DirectoryInfo(sourceFolderName), new DirectoryInfo(sourceFolderName).FullName,
                 new DirectoryInfo(destFolderName).FullName, copyFaults, 
-                FilePattern, Exculde, copyOp, syncProgress);
+                FilePattern, Exculde, copyOp, syncProgress))
+                return false;
             
             return copyFaults.Count == 0;
         }
@@ -65,8 +68,10 @@ namespace Gardatra.UpgradeTo14
             for (int ncountfolders = 0; ncountfolders <= SourceSubfolders.Length - 1; ncountfolders++)
             {
                 destFolderName = SourceSubfolders[ncountfolders].FullName.Replace(mainSourceFolderName, mainDestFolderName);
-                CopySubFoldersAndFiles(SourceSubfolders[ncountfolders], mainSourceFolderName,
-                    mainDestFolderName, copyFaults, FilePattern, Exculde, copyOption, syncProgress);
+                // A cancel in a subfolder ends the whole walk.
+                if (!CopySubFoldersAndFiles(SourceSubfolders[ncountfolders], mainSourceFolderName,
+                    mainDestFolderName, copyFaults, FilePattern, Exculde, copyOption, syncProgress))
+                    return false;
             }
 
             foreach (string Pattern in FilePattern)
@@ -165,14 +170,15 @@ namespace Gardatra.UpgradeTo14
 
                             // Leaves the existing destination alone and writes beside it under a
                             // numbered name. Example: "Liste.fmx" becomes "Liste (1).fmx", then
-                            // "Liste (2).fmx" and so on, up to "(19)".
+                            // "Liste (2).fmx" and so on, up to "(19)"; "Liste" becomes "Liste (1)".
                             if (option == CopyFileOption.WriteAsNewFileName)//Copy file Test if File already Exists as Filename(n), if not overwrite the file
                             {
                                 string fNameExtN = "";
+                                string ext = Path.GetExtension(destFileName);
                                 for (int ni = 1; ni < 20; ni++)
                                 {
-                                    fNameExtN = String.Format("{0} ({1}){2}", destFileName.Substring(0, destFileName.LastIndexOf(@".")),
-                                        ni, destFileName.Substring(destFileName.LastIndexOf(@".")));
+                                    fNameExtN = String.Format("{0} ({1}){2}", destFileName.Substring(0, destFileName.Length - ext.Length),
+                                        ni, ext);
 
                                     if (!File.Exists(fNameExtN))
                                         break;
@@ -267,7 +273,7 @@ namespace Gardatra.UpgradeTo14
             catch (Exception e)
             {
                 CopyFault cf = new CopyFault(false, directory, "", e.Message);
-                if (syncProgress(cf.ToString()))
+                if (!syncProgress(cf.ToString()))
                     copyFaults.Add(cf);
             }
         }
