@@ -16,12 +16,10 @@ namespace Gardatra.UpgradeTo14
         public SheetUpgrade()
         {
             this.InitializeComponent();
-            Control.ControlCollection collection = base.Controls;
-            Control[] controlArray = new Control[] { new PageWelcome(), new PageChoose(), new PageDatabases() };
-            collection.AddRange(controlArray);
-            base.m_cancelButton.Text = UpgradeTo13.Properties.Resources.CANCELBUTTON;
-            base.m_backButton.Text = UpgradeTo13.Properties.Resources.BACKBUTTON;
-            base.m_nextButton.Text = UpgradeTo13.Properties.Resources.NEXTBUTTON;
+            base.Controls.AddRange(new Control[] { new PageWelcome(), new PageChoose(), new PageDatabases() });
+            base.m_cancelButton.Text = Resources.CANCELBUTTON;
+            base.m_backButton.Text = Resources.BACKBUTTON;
+            base.m_nextButton.Text = Resources.NEXTBUTTON;
         }
 
         protected override void Dispose(bool disposing)
@@ -64,11 +62,11 @@ namespace Gardatra.UpgradeTo14
                 progress.Close();
                 if (result == CopyInfo.CopyResult.Cancel)
                 {
-                    MessageBox.Show(UpgradeTo13.Properties.Resources.MSG_PROGRESS_CANCEL, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(Resources.MSG_PROGRESS_CANCEL, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
                 else if (result == CopyInfo.CopyResult.OK)
                 {
-                    MessageBox.Show(UpgradeTo13.Properties.Resources.MSG_RPOGRESS_SUCCESS, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(Resources.MSG_RPOGRESS_SUCCESS, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
             }
             Application.DoEvents();
