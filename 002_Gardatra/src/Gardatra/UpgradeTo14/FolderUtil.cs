@@ -67,7 +67,6 @@ namespace Gardatra.UpgradeTo14
             DirectoryInfo[] SourceSubfolders = folder.GetDirectories();
             for (int ncountfolders = 0; ncountfolders <= SourceSubfolders.Length - 1; ncountfolders++)
             {
-                destFolderName = SourceSubfolders[ncountfolders].FullName.Replace(mainSourceFolderName, mainDestFolderName);
                 // A cancel in a subfolder ends the whole walk.
                 if (!CopySubFoldersAndFiles(SourceSubfolders[ncountfolders], mainSourceFolderName,
                     mainDestFolderName, copyFaults, FilePattern, Exculde, copyOption, syncProgress))
