@@ -44,7 +44,7 @@ namespace Gardatra.Resource
                 // only fails later in GetString.
                 rm = new System.Resources.ResourceManager(ResName, Assembly.GetExecutingAssembly());
             }
-            catch (Exception exall) 
+            catch (Exception) 
             {
              //NIX
             }
@@ -157,19 +157,19 @@ namespace Gardatra.Resource
                 {
                     // Only these three numeric identifiers are mapped to culture names; any other
                     // value is used as a culture name as it stands.
-                    if (sprache.ToString() == "1033")
+                    if (sprache == "1033")
                     {
                         sprache = "en-US";
                     }
                     else
                     {
-                        if (sprache.ToString() == "1036")
+                        if (sprache == "1036")
                         {
                             sprache = "fr-FR";
                         }
                         else
                         {
-                            if (sprache.ToString() == "1045")
+                            if (sprache == "1045")
                             {
                                 sprache = "pl-PL";
                             }
